@@ -1,0 +1,9 @@
+using System;
+
+namespace rubik
+{
+    interface IWindowClosedDelegate
+    {
+        event EventHandler Closed;
+    }
+}
