@@ -12,7 +12,6 @@ namespace rubik
             // Only tabs and line breaks are removed; spaces still count as characters.
             data = data.Replace("\t", "").Replace("\n", "").Replace("\r", "");
             rc.Reset();
-            rc.OrientationsHistory[0] = data;
             // Digits 0 to 2 turn that layer by +1, and 3 to 5 turn layer digit minus 3 by -1, so
             // "r4" turns row 1 by -1. A trailing odd character is ignored and unknown letters are
             // skipped. A non-digit second character makes int.Parse throw, even after an unknown

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace rubik
 {
-    enum GripType : byte {Move = 1, Rotate = 2}
+    enum GripType : byte {Move = 1, Rotate = 2, R = Move, P = Rotate, MatrixNoData = R}
     enum Movement : byte {None = 0, Source = 1, Destination = 2}
     delegate void XYZDelegate(float x, float y, float z);
     delegate void MatrixGripDelegade();

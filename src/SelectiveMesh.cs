@@ -51,7 +51,7 @@ namespace rubik
         public static SelectiveMesh LoadFromFile(Microsoft.DirectX.Direct3D.Device device, string FileName)
         {
             SelectiveMesh ReturnValue=new SelectiveMesh();
-            System.IO.Stream stream = Resources.ResourceReader.GetResource(FileName);
+            System.IO.Stream stream = (System.IO.Stream)Resources.ResourceReader.GetResource(FileName);
             Mesh TempMesh = Mesh.FromStream(stream, MeshFlags.Managed, device);
             ReturnValue.LoadInsideData(TempMesh);
             TempMesh.Dispose();

@@ -95,6 +95,7 @@ namespace rubik
                         if (MenuItemSelected == 2)
                         {
                             About a = new About();
+                            a.OnPainted += new EventHandler<DeviceEventArgs>(about_OnPainted);
                             a.Show();
                         }
                         else
@@ -175,6 +176,31 @@ namespace rubik
         private float TransformY(float y)
         {
             return (15.0f - y) / 15.0f;
+        }
+
+        /// <summary>
+        /// Saves the main camera's cube history to the .dxr file chosen in the save dialog.
+        /// </summary>
+        public void SaveGame()
+        {
+            if (sfd.ShowDialog() == DialogResult.OK)
+                SaveGame(sfd.FileName);
+        }
+        public void SaveGame(string fileName)
+        {
+            System.IO.File.WriteAllText(fileName, (DeviceManager.GetCamera(0) as MainCamera).rc.OrientationsHistory[0]);
+        }
+        /// <summary>
+        /// Replays the .dxr file chosen in the open dialog on the main camera's cube.
+        /// </summary>
+        public void OpenGame()
+        {
+            if (ofd.ShowDialog() == DialogResult.OK)
+                OpenGame(ofd.FileName);
+        }
+        public void OpenGame(string fileName)
+        {
+            FileRestore.RestoreFile((DeviceManager.GetCamera(0) as MainCamera).rc, System.IO.File.ReadAllText(fileName));
         }
 
         private void about_OnPainted(object sender, DeviceEventArgs e)
