@@ -1,0 +1,65 @@
+using System;
+using System.Drawing;
+using Microsoft.DirectX;
+using Xunit;
+
+namespace rubik.Tests
+{
+    /// <summary>
+    /// The rules that the jobs rest on.
+    /// </summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void HelperInsideAndMeasureFollowACamerasShape()
+        {
+            Camera title = new Camera { _locationOnScreen = new Rectangle(60, 0, 540, 59) };
+            Assert.True(Helper.Inside(title.Shape, new Vector2(100, 30)));
+            Assert.True(Helper.Inside(title.Shape, new Vector2(598, 57)));
+            Assert.False(Helper.Inside(title.Shape, new Vector2(30, 30)));
+            Assert.False(Helper.Inside(title.Shape, new Vector2(100, 70)));
+            Vector4 bounds = Helper.Measure(title.Shape);
+            Assert.Equal(new Vector4(0, 600, 59, 60), bounds);
+        }
+
+        [Fact]
+        public void PointIsInsideATriangleOnlyWithinOrOnItsEdges()
+        {
+            Triangle right = new Triangle(new Vector2(0, 0), new Vector2(10, 0), new Vector2(0, 10));
+            Assert.True(new Vector2(2, 3) < right);
+            Assert.True(new Vector2(5, 0) < right);
+            Assert.True(new Vector2(5, 5) < right);
+            Assert.False(new Vector2(8, 8) < right);
+            Assert.False(new Vector2(-1, 5) < right);
+            Triangle slanted = new Triangle(new Vector2(100, 100), new Vector2(180, 130), new Vector2(120, 190));
+            Assert.True(new Vector2(130, 140) < slanted);
+            Assert.False(new Vector2(170, 170) < slanted);
+        }
+
+        [Fact]
+        public void SelectionGivesTheNearestOfOverlappingMeshesOrMinusOne()
+        {
+            Resources.ResourceReader.Init();
+            SelectiveMesh box = SelectiveMesh.LoadFromFile(null, "Models/SelectiveCube.x");
+            Matrix camera = Matrix.LookAtLH(new Vector3(0, 0, -100), new Vector3(0, 0, 0), new Vector3(0, 1, 0))
+                * Matrix.PerspectiveFovLH((float)Math.PI / 4, 1, 1, 1000);
+            Selection selection = new Selection();
+            selection.Add(box, Matrix.Translation(0, 0, 20) * camera, 1);
+            selection.Add(box, Matrix.Translation(2, 0, 0) * camera, 2);
+            Assert.Equal(2, selection.Select(new Vector2(300, 300), new Vector2(600, 600)));
+            Assert.Equal(-1, selection.Select(new Vector2(10, 10), new Vector2(600, 600)));
+        }
+
+        [Fact]
+        public void RestoreFileReplaysBackwardCodesSkipsUnknownLettersAndAnOddEnd()
+        {
+            RubikCube restored = new RubikCube(), turned = new RubikCube();
+            FileRestore.RestoreFile(restored, "r4x9\r\nc0s");
+            turned.GetRow(1).Rotate(-1, false);
+            turned.GetColumn(0).Rotate(1, false);
+            Assert.Equal("r4c0", restored.OrientationsHistory[0]);
+            for (int n = 0; n < 27; n++)
+                Assert.Equal(turned.GetOrientation(n / 9, n / 3 % 3, n % 3).mat, restored.GetOrientation(n / 9, n / 3 % 3, n % 3).mat);
+        }
+    }
+}
