@@ -37,7 +37,7 @@ namespace Microsoft.DirectX.Direct3D
         /// <summary>Every field that a vertex struct may ask for, by its name.</summary>
         struct Vertex
         {
-            public float X, Y, Z, Nx, Ny, Nz, Rhw, Tu, Tv;
+            public float X, Y, Z, Nx, Ny, Nz, Tu, Tv;
             public int Color;
         }
         Vertex[] vertices;
