@@ -194,9 +194,9 @@ namespace Microsoft.DirectX.Direct3D
     /// <summary>Keeps the values set on it; Begin counts the passes that the source declares.</summary>
     public class Effect : IDisposable
     {
-        readonly string source;
+        readonly int passes;
         public readonly Dictionary<string, Matrix> Values = new Dictionary<string, Matrix>();
-        Effect(string source) { this.source = source; }
+        Effect(string source) { passes = Regex.Matches(source, @"\bpass\b").Count; }
 
         public static Effect FromString(Device device, string sourceData, object includeFile, string skipConstants, ShaderFlags flags, object pool)
         {
@@ -205,7 +205,7 @@ namespace Microsoft.DirectX.Direct3D
             return new Effect(sourceData);
         }
         public void SetValue(string parameter, Matrix value) { Values[parameter] = value; }
-        public int Begin(int flags) { return Regex.Matches(source, @"\bpass\b").Count; }
+        public int Begin(int flags) { return passes; }
         public void BeginPass(int pass) { }
         public void EndPass() { }
         public void End() { }
