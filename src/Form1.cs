@@ -66,6 +66,13 @@ namespace rubik
 
             MenuCamera m = new MenuCamera(this);
             DeviceManager.AddCamera(m);
+
+            // A Windows Forms timer invalidates the form on each tick, which gives a continuous
+            // render loop and lets other windows paint between ticks.
+            System.Windows.Forms.Timer repaint = new System.Windows.Forms.Timer();
+            repaint.Interval = 1;
+            repaint.Tick += delegate { this.Invalidate(); };
+            repaint.Start();
         }
         private void Form1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
@@ -74,9 +81,6 @@ namespace rubik
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
             DeviceManager.ForcePaint();
-            // Invalidating from inside OnPaint queues the next paint, which gives a continuous
-            // render loop.
-            this.Invalidate();
         }
         protected override void OnClosed(System.EventArgs e)
         {

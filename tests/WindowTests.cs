@@ -170,6 +170,29 @@ namespace rubik.Tests
         }
 
         [Fact]
+        public void OptionsWindowPaintsWhileTheGameWindowKeepsPainting()
+        {
+            int optionsPaints = 0, gamePaints = 0;
+            OptionsForm options = null;
+            EventHandler<DeviceEventArgs> counter = delegate { gamePaints++; };
+            w.Do(() =>
+            {
+                options = new OptionsForm(w.Form);
+                options.Paint += delegate { optionsPaints++; };
+                options.Show();
+                w.Main.OnPaint += counter;
+            });
+            try
+            {
+                Window.WaitFor(() => w.Get(() => optionsPaints > 0 && gamePaints > 10), 5000);
+            }
+            finally
+            {
+                w.Do(() => { w.Main.OnPaint -= counter; options.Close(); });
+            }
+        }
+
+        [Fact]
         public void SaveThenOpenGivesTheSameCubeAndHistory()
         {
             RubikCube cube = w.Main.rc;
