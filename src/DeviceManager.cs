@@ -48,6 +48,7 @@ namespace rubik
         public static void RemoveCamera(ControlledCamera camera)
         {
             cameras.RemoveAll(delegate(ControlledCamera a) { if (a == camera)return true; return false; });
+            cameras_to_create.Remove(camera);
 
         }
         static void CheckManageStatus() {
@@ -167,7 +168,7 @@ namespace rubik
 
         public static void Reset(object sender, System.EventArgs e)
         {
-            foreach (Camera cam in cameras_to_create)
+            foreach (ControlledCamera cam in cameras)
             {
                 cam.Reset(_device);
             }
@@ -214,7 +215,7 @@ namespace rubik
 
         internal static void Recreate()
         {
-            foreach (Camera cam in cameras_to_create)
+            foreach (ControlledCamera cam in cameras)
             {
                 cam.Create(_device);
             }

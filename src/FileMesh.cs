@@ -41,7 +41,8 @@ namespace rubik
         private short[] Indexes;
 
         /// <summary>
-        /// Adjacency returned by the loader, reused by Simplify for cleaning and simplification.
+        /// Adjacency returned by the loader, used by Simplify for cleaning and simplification and
+        /// made anew by it for the simplified mesh.
         /// </summary>
         private GraphicsStream adj;
 
@@ -105,10 +106,14 @@ namespace rubik
             // which Inside reads as 1200 triangles.
             Indexes = new short[innerMesh.IndexBuffer.Description.Size / (innerMesh.IndexBuffer.Description.Is16BitIndices ? 2 : 4)];
 
-            // Locked read-only just long enough to copy the positions out.
-            verticis = (Microsoft.DirectX.Direct3D.CustomVertex.PositionNormalTextured[])innerMesh.LockVertexBuffer(
-                verticis[0].GetType(), Microsoft.DirectX.Direct3D.LockFlags.ReadOnly, innerMesh.NumberVertices);
-            innerMesh.UnlockVertexBuffer();
+            // Locked read-only just long enough to copy the positions out, from a clone in the
+            // position, normal and texture layout, so the stride fits also once AddColorChannel
+            // has added the colour.
+            Microsoft.DirectX.Direct3D.Mesh layout = innerMesh.Clone(innerMesh.Options.Value, VertexFormats.Position | VertexFormats.Normal | VertexFormats.Texture1, innerMesh.Device);
+            verticis = (Microsoft.DirectX.Direct3D.CustomVertex.PositionNormalTextured[])layout.LockVertexBuffer(
+                verticis[0].GetType(), Microsoft.DirectX.Direct3D.LockFlags.ReadOnly, layout.NumberVertices);
+            layout.UnlockVertexBuffer();
+            layout.Dispose();
             verts = new Vector3[verticis.Length];
             for (int i = 0; i < verticis.Length; i++)
             {
@@ -289,7 +294,7 @@ namespace rubik
 
                 }
             }
-            tex.UnlockRectangle(tex.LevelCount - 1);
+            tex.UnlockRectangle(0);
             // The same texture object is changed in place and returned.
             return tex;
         }
@@ -299,6 +304,9 @@ namespace rubik
             // Cleaning for simplification comes first, with adj as both input and output, because
             // SimplificationMesh is built from the cleaned mesh and that adjacency.
             Microsoft.DirectX.Direct3D.Mesh TempMesh = Microsoft.DirectX.Direct3D.Mesh.Clean(CleanType.Simplification, innerMesh, adj, adj);
+            // The loaded mesh is freed unless Clean handed the same mesh back.
+            if (TempMesh != innerMesh)
+                innerMesh.Dispose();
             innerMesh = TempMesh;
             SimplifiedMesh = new SimplificationMesh(innerMesh, adj);
             // The targets are a 1/amount share: 1200 faces with amount 4 give 300, and amount 0
@@ -309,6 +317,13 @@ namespace rubik
             // The simplified result is cloned back into an ordinary mesh on the device, and the
             // picking arrays are then refreshed from it.
             innerMesh = SimplifiedMesh.Clone(SimplifiedMesh.Options.Value, SimplifiedMesh.VertexFormat, device);
+            SimplifiedMesh.Dispose();
+            // The adjacency is made anew for the simplified mesh, so that a later Simplify cleans
+            // it with its own faces.
+            int[] adjacency = new int[innerMesh.NumberFaces * 3];
+            innerMesh.GenerateAdjacency(0, adjacency);
+            adj.Position = 0;
+            adj.Write(adjacency);
             LoadInsideData();
             return;
         }

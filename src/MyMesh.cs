@@ -95,7 +95,7 @@ namespace rubik
 
         public void Create(Microsoft.DirectX.Direct3D.Device device, VertexFormats format)
         {
-            mesh = new Mesh(Indexes.Count, verts.Count, MeshFlags.Managed, format, device);
+            mesh = new Mesh(Indexes.Count / 3, verts.Count, MeshFlags.Managed, format, device);
             GraphicsStream gs = mesh.LockVertexBuffer(0);
             CustomVertex.PositionColored[] packverts = new CustomVertex.PositionColored[verts.Count];
             verts.CopyTo(packverts);

@@ -57,7 +57,7 @@ namespace rubik
         {
             device.SetTexture(0, texture);
             device.VertexFormat = CustomVertex.TransformedColoredTextured.Format;
-            device.DrawIndexedUserPrimitives(PrimitiveType.TriangleList, 0, 6, 2, aindixes, true, averts);
+            device.DrawIndexedUserPrimitives(PrimitiveType.TriangleList, 0, averts.Length, aindixes.Length / 3, aindixes, true, averts);
         }
     }
 }

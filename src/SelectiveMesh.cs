@@ -53,6 +53,7 @@ namespace rubik
             SelectiveMesh ReturnValue=new SelectiveMesh();
             System.IO.Stream stream = (System.IO.Stream)Resources.ResourceReader.GetResource(FileName);
             Mesh TempMesh = Mesh.FromStream(stream, MeshFlags.Managed, device);
+            stream.Close();
             ReturnValue.LoadInsideData(TempMesh);
             TempMesh.Dispose();
             return ReturnValue;

@@ -40,8 +40,8 @@ namespace rubik
         /// </summary>
         private Int16[] Indexes;
         /// <summary>
-        /// Adjacency written by LoadFromFile and passed on by Simplify; it stays null for meshes
-        /// wrapped through the implicit conversion.
+        /// Adjacency written by LoadFromFile and passed on and renewed by Simplify; it stays null
+        /// for meshes wrapped through the implicit conversion.
         /// </summary>
         private Microsoft.DirectX.GraphicsStream adj;
         private Microsoft.DirectX.Direct3D.SimplificationMesh SimplifiedMesh;
@@ -65,12 +65,18 @@ namespace rubik
         //--------------------Mesh Openingg and Metadata-----------------------//
         public void LoadFromFile(Microsoft.DirectX.Direct3D.Device device, string File)//Läs in från fil
         {
-            System.IO.FileStream fs = new System.IO.FileStream(File, System.IO.FileMode.Open);
-            innerMesh = Microsoft.DirectX.Direct3D.Mesh.FromStream(fs, MeshFlags.Managed, device, out adj, out meshExetendedMaterials);
-            // Runs before AddColorChannel so the vertex buffer still has the layout the file was
-            // loaded with, which LoadInsideData reads as position, normal and texture coordinates.
-            LoadInsideData();//Läs in index och meshvertiser i triangles
-            fs.Close();
+            System.IO.FileStream fs = new System.IO.FileStream(File, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            try
+            {
+                innerMesh = Microsoft.DirectX.Direct3D.Mesh.FromStream(fs, MeshFlags.Managed, device, out adj, out meshExetendedMaterials);
+                // Runs before AddColorChannel so the vertex buffer still has the layout the file was
+                // loaded with, which LoadInsideData reads as position, normal and texture coordinates.
+                LoadInsideData();//Läs in index och meshvertiser i triangles
+            }
+            finally
+            {
+                fs.Close();
+            }
 
             if (meshExetendedMaterials != null && meshExetendedMaterials.Length > 0)
             {
@@ -83,10 +89,10 @@ namespace rubik
                     if ((meshExetendedMaterials[i].TextureFilename != null) && meshExetendedMaterials[i].TextureFilename != string.Empty)
                     {
                         // The texture path keeps everything in File up to and including the last
-                        // forward slash: "models/cube.x" with "red.png" gives "models/red.png".
-                        // With no slash, LastIndexOf gives -1, the prefix is empty and the texture
-                        // name is used alone.
-                        meshTextures[i] = TextureLoader.FromFile(device, File.Substring(0, File.LastIndexOf("/") + 1) + meshExetendedMaterials[i].TextureFilename);
+                        // forward slash or backslash: "models/cube.x" with "red.png" gives
+                        // "models/red.png". With no slash, LastIndexOfAny gives -1, the prefix is
+                        // empty and the texture name is used alone.
+                        meshTextures[i] = TextureLoader.FromFile(device, File.Substring(0, File.LastIndexOfAny(new char[] { '/', '\\' }) + 1) + meshExetendedMaterials[i].TextureFilename);
                     }
                 }
             }
@@ -101,10 +107,13 @@ namespace rubik
             // gives 36 indices, that is 12 triangles.
             Indexes = new Int16[innerMesh.IndexBuffer.Description.Size / (innerMesh.IndexBuffer.Description.Is16BitIndices ? 2 : 4)];
 
-            // The cast assumes the vertex layout matches PositionNormalTextured; the lock is
-            // read-only and is released straight after copying.
-            JustVericies = (CustomVertex.PositionNormalTextured[])this.innerMesh.LockVertexBuffer(JustVericies[0].GetType(), LockFlags.ReadOnly, this.innerMesh.NumberVertices);
-            this.innerMesh.UnlockVertexBuffer();
+            // The cast needs the PositionNormalTextured layout, so the vertices are read from a clone
+            // in that layout, whatever the mesh has now; the lock is read-only and is released
+            // straight after copying.
+            Mesh layout = this.innerMesh.Clone(innerMesh.Options.Value, VertexFormats.Position | VertexFormats.Normal | VertexFormats.Texture1, innerMesh.Device);
+            JustVericies = (CustomVertex.PositionNormalTextured[])layout.LockVertexBuffer(JustVericies[0].GetType(), LockFlags.ReadOnly, layout.NumberVertices);
+            layout.UnlockVertexBuffer();
+            layout.Dispose();
 
             verts = new Vector3[JustVericies.Length];
             for (int i = 0; i < JustVericies.Length; i++)
@@ -117,12 +126,15 @@ namespace rubik
         //----------------------------mesh Metod-------------------------------//
         public void TransformMesh(Microsoft.DirectX.Direct3D.Device device)//Transformera till meshVertiser
         {
-            // Positions and texture coordinates are read before cloning, because the clone has the
-            // new layout.
+            // Positions and texture coordinates are read before the transformed clone is made,
+            // because it has the new layout; they are read through a clone in the
+            // PositionNormalTextured layout, as the mesh itself has the colour that LoadFromFile adds.
             CustomVertex.PositionNormalTextured[] Verticies = new CustomVertex.PositionNormalTextured[this.innerMesh.NumberVertices];
 
-            Verticies = (CustomVertex.PositionNormalTextured[])this.innerMesh.LockVertexBuffer(Verticies[0].GetType(), LockFlags.ReadOnly, this.innerMesh.NumberVertices);
-            this.innerMesh.UnlockVertexBuffer();
+            Mesh layout = this.innerMesh.Clone(innerMesh.Options.Value, VertexFormats.Position | VertexFormats.Normal | VertexFormats.Texture1, device);
+            Verticies = (CustomVertex.PositionNormalTextured[])layout.LockVertexBuffer(Verticies[0].GetType(), LockFlags.ReadOnly, layout.NumberVertices);
+            layout.UnlockVertexBuffer();
+            layout.Dispose();
 
             // Transformed vertices skip the device's world, view and projection transforms, so the
             // stored X and Y act as screen coordinates; normals are dropped.
@@ -301,9 +313,13 @@ namespace rubik
         }
         public void Simplify(Microsoft.DirectX.Direct3D.Device device, int amount)
         {
-            // Needs the adjacency filled by LoadFromFile; adj is passed as both the input and the
-            // output adjacency of the clean step.
-            innerMesh = Mesh.Clean(CleanType.Simplification, innerMesh, adj, adj);
+            // Needs the adjacency filled by LoadFromFile or by an earlier Simplify; adj is passed as
+            // both the input and the output adjacency of the clean step.
+            Mesh cleaned = Mesh.Clean(CleanType.Simplification, innerMesh, adj, adj);
+            // The previous mesh is freed unless Clean handed the same mesh back.
+            if (cleaned != innerMesh)
+                innerMesh.Dispose();
+            innerMesh = cleaned;
             SimplifiedMesh = new SimplificationMesh(innerMesh, adj);
             // Targets are integer divisions of the current counts: amount 4 on 1000 faces asks for
             // 250 faces, and an amount of 0 throws DivideByZeroException.
@@ -313,6 +329,13 @@ namespace rubik
             // The simplified result is cloned back to a plain mesh with the same options and
             // layout, then LoadInsideData refreshes the hit-test copies.
             innerMesh = SimplifiedMesh.Clone(SimplifiedMesh.Options.Value, SimplifiedMesh.VertexFormat, device);
+            SimplifiedMesh.Dispose();
+            // The adjacency is made anew for the simplified mesh, so that a later Simplify cleans
+            // it with its own faces.
+            int[] adjacency = new int[innerMesh.NumberFaces * 3];
+            innerMesh.GenerateAdjacency(0, adjacency);
+            adj.Position = 0;
+            adj.Write(adjacency);
             LoadInsideData();
         }
         //---------------------------------------------------------------------//

@@ -87,6 +87,7 @@ namespace Microsoft.DirectX
     /// <summary>Locked buffer data; what only unreached code writes goes nowhere.</summary>
     public class GraphicsStream
     {
+        public long Position { get; set; }
         public void Write(object data) { }
     }
 }

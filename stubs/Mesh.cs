@@ -190,6 +190,27 @@ namespace Microsoft.DirectX.Direct3D
             return to;
         }
 
+        /// <summary>Each face's neighbours across its edges from corner 0 to 1, 1 to 2 and 2 to 0, or -1
+        /// for none; corners whose positions differ by no more than epsilon count as the same.</summary>
+        public void GenerateAdjacency(float epsilon, int[] adjacency)
+        {
+            for (int f = 0; f < NumberFaces; f++)
+                for (int e = 0; e < 3; e++)
+                {
+                    adjacency[f * 3 + e] = -1;
+                    for (int g = 0; g < NumberFaces; g++)
+                        for (int h = 0; h < 3; h++)
+                            if (g != f && Near(indices[f * 3 + e], indices[g * 3 + (h + 1) % 3], epsilon)
+                                && Near(indices[f * 3 + (e + 1) % 3], indices[g * 3 + h], epsilon))
+                                adjacency[f * 3 + e] = g;
+                }
+        }
+        bool Near(int a, int b, float epsilon)
+        {
+            return Math.Abs(vertices[a].X - vertices[b].X) <= epsilon && Math.Abs(vertices[a].Y - vertices[b].Y) <= epsilon
+                && Math.Abs(vertices[a].Z - vertices[b].Z) <= epsilon;
+        }
+
         public void ComputeNormals() { }
         public void DrawSubset(int attributeId) { }
         public void Dispose() { }
@@ -262,5 +283,6 @@ namespace Microsoft.DirectX.Direct3D
         public void ReduceFaces(int faces) { }
         public void ReduceVertices(int vertices) { }
         public Mesh Clone(MeshFlags options, VertexFormats vertexFormat, Device device) { return mesh.Clone(options, vertexFormat, device); }
+        public void Dispose() { }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace rubik.Tests
@@ -34,6 +35,17 @@ namespace rubik.Tests
             Triangle slanted = new Triangle(new Vector2(100, 100), new Vector2(180, 130), new Vector2(120, 190));
             Assert.True(new Vector2(130, 140) < slanted);
             Assert.False(new Vector2(170, 170) < slanted);
+        }
+
+        [Fact]
+        public void MyMeshMakesOneFaceOfEachThreeIndexes()
+        {
+            MyMesh quad = new MyMesh();
+            quad += new[] { new CustomVertex.PositionColored(0, 0, 0, 0), new CustomVertex.PositionColored(1, 0, 0, 0),
+                new CustomVertex.PositionColored(0, 1, 0, 0), new CustomVertex.PositionColored(1, 1, 0, 0) };
+            quad += new Vector4(0, 1, 2, 3);
+            quad.Create(null, VertexFormats.Position | VertexFormats.Diffuse);
+            Assert.Equal(2, Window.Field<Mesh>(quad, "mesh").NumberFaces);
         }
 
         [Fact]

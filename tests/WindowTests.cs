@@ -47,6 +47,19 @@ namespace rubik.Tests
             Assert.IsType<MenuCamera>(DeviceManager.GetCamera(2));
             w.Do(DeviceManager.ForcePaint);
             Assert.Empty(w.Errors);
+
+            // A device reset reaches every camera, though all were added after the device was made.
+            int resets = 0;
+            EventHandler<DeviceEventArgs> counter = delegate { resets++; };
+            w.Do(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                    DeviceManager.GetCamera(i).OnReset += counter;
+                Window.Field<EventHandler>(DeviceManager.Device, "DeviceReset")(DeviceManager.Device, EventArgs.Empty);
+                for (int i = 0; i < 3; i++)
+                    DeviceManager.GetCamera(i).OnReset -= counter;
+            });
+            Assert.Equal(3, resets);
         }
 
         [Fact]
