@@ -25,8 +25,12 @@ namespace rubik
         }
         public static void Show(Device device, float X, float Y, string Message, string Title)
         {
-            Microsoft.DirectX.Direct3D.Font Font = new Microsoft.DirectX.Direct3D.Font(device, new System.Drawing.Font("Arial", 14));
+            System.Drawing.Font GdiFont = new System.Drawing.Font("Arial", 14);
+            Microsoft.DirectX.Direct3D.Font Font = new Microsoft.DirectX.Direct3D.Font(device, GdiFont);
             Rectangle TextSize = Font.MeasureString(null, Message, DrawTextFormat.None, 0);
+            // Both fonts serve only this measurement.
+            Font.Dispose();
+            GdiFont.Dispose();
             // The width adds BaseSize.X plus 10 for the left text offset, and the height adds
             // BaseSize.Y.
             TextSize = new Rectangle(0, 0, TextSize.Width + (int)DXWindow.BaseSize.X + 10, TextSize.Height + (int)DXWindow.BaseSize.Y);

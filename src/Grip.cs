@@ -26,8 +26,8 @@ namespace rubik
         List<Microsoft.DirectX.Matrix> SavedMatrixes,SavedPivotMatrixes;
         public GripType CreationParameters;
         /// <summary>
-        /// Maps the leader's save index to this grip's save index; it is rebuilt empty on every
-        /// Hook call.
+        /// Maps the leader's save index to this grip's save index; made by the first Hook call and
+        /// kept by later ones.
         /// </summary>
         System.Collections.Hashtable SaveMatrixMapping;
         public Device Device;
@@ -184,9 +184,10 @@ namespace rubik
             // With GetParentHook, this grip's Hook runs whenever the leader raises Hooked.
             if (GetParentHook)
                 grip.Hooked += new HookDelegate(this.Hook);
-            // Because each Hook call creates a new mapping, earlier leader-to-follower index pairs
-            // are dropped.
-            SaveMatrixMapping = new System.Collections.Hashtable();
+            // Only the first Hook call creates the mapping, so the index pairs saved before a later
+            // Hook call stay.
+            if (SaveMatrixMapping == null)
+                SaveMatrixMapping = new System.Collections.Hashtable();
         }
         void grip_MatrixRestored(int i)
         {

@@ -129,7 +129,7 @@ namespace rubik
             Vector2 test = new Vector2();
             if (line1.Horizontal || line2.Horizontal)
             {
-                test.X = test.Y = line1.SteepY != line2.SteepY ? 0 : 1;
+                test.X = test.Y = line1.SteepY != line2.SteepY || line1.Vertical != line2.Vertical ? 0 : 1;
                 return test;
             }
             test.X = test.Y = line1.SteepX != line2.SteepX ? 0 : 1;

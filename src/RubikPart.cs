@@ -5,7 +5,8 @@
  * a growing angle until a quarter turn is reached. The finishing step moves the Orientation
  * objects to their new cells, folds the quarter turn into each mat, clears the temporary matrix,
  * ends the animation, raises OnRotateDone and appends the move to the history. The static
- * IsAnimationRunning flag allows only one animated turn at a time across all parts.
+ * IsAnimationRunning flag allows only one animated turn at a time across all parts, and no
+ * immediate turn while it runs.
  */
 using System;
 using System.Threading;
@@ -122,9 +123,12 @@ namespace rubik
         { }
         public override void Rotate(float speed, bool Animation)
         {
-            // This path does not consult IsAnimationRunning and turns immediately.
+            // This path turns immediately, but not while an animated turn is running, as that turn
+            // changes the same grid on the timer thread.
             if (Animation == false)
             {
+                if (CheckAnimation() == false)
+                    return;
                 if (speed > 0)
                 {
                     FinilizeRotate();
@@ -140,6 +144,7 @@ namespace rubik
                     return;
                 StartAnimation();
                 i = 0;
+                UnLock();
                 // speed travels as the timer state, and ticks start at once and repeat every 10
                 // ms; |speed| is the tick count of a half turn, so a quarter turn takes |speed| /
                 // 2 ticks.
@@ -153,16 +158,17 @@ namespace rubik
             i++;
             // Worked example: speed 50 reaches 0.5 at i = 25, about 250 ms, when the angle has
             // grown to π/2; speed -50 reaches -0.5 at the same tick and turns backward. With speed
-            // 0 the ratio is positive infinity, so the first tick finishes a forward turn.
-            if (i / (float)speed >= 0.5f)
+            // 0 the first tick finishes a backward turn, as the immediate path does.
+            if ((float)speed > 0 && i / (float)speed >= 0.5f)
             {
                 // The lock is not released on this path, so a tick already queued before Dispose
-                // takes effect returns at Lock instead of finishing the turn a second time.
+                // takes effect returns at Lock instead of finishing the turn a second time; Rotate
+                // releases it when it starts this part's next animated turn.
                 timer.Dispose();
                 FinilizeRotate();
                 return;
             }
-            if (i / (float)speed <= -0.5f)
+            if (i / (float)speed <= -0.5f || (float)speed == 0)
             {
                 timer.Dispose();
                 BFinilizeRotate();
@@ -240,6 +246,8 @@ namespace rubik
         {
             if (Animation == false)
             {
+                if (CheckAnimation() == false)
+                    return;
                 if (speed > 0)
                 {
                     FinilizeRotate();
@@ -253,6 +261,7 @@ namespace rubik
                     return;
                 StartAnimation();
                 i = 0;
+                UnLock();
                 timer = new Timer(new TimerCallback(timer_Tick), speed, 0, 10);
 
             }
@@ -261,13 +270,13 @@ namespace rubik
         {
             if (Lock() == false) return;
             i++;
-            if (i / (float)speed >= 0.5f)
+            if ((float)speed > 0 && i / (float)speed >= 0.5f)
             {
                 timer.Dispose();
                 FinilizeRotate();
                 return;
             }
-            if (i / (float)speed <= -0.5f)
+            if (i / (float)speed <= -0.5f || (float)speed == 0)
             {
                 timer.Dispose();
                 BFinilizeRotate();
@@ -334,6 +343,8 @@ namespace rubik
         {
             if (Animation == false)
             {
+                if (CheckAnimation() == false)
+                    return;
                 if (speed > 0)
                 {
                     FinilizeRotate();
@@ -347,6 +358,7 @@ namespace rubik
                     return;
                 StartAnimation();
                 i = 0;
+                UnLock();
                 timer = new Timer(new TimerCallback(timer_Tick), speed, 0, 10);
 
             }
@@ -355,13 +367,13 @@ namespace rubik
         {
             if (Lock() == false) return;
             i++;
-            if (i / (float)speed >= 0.5f)
+            if ((float)speed > 0 && i / (float)speed >= 0.5f)
             {
                 timer.Dispose();
                 FinilizeRotate();
                 return;
             }
-            if (i / (float)speed <= -0.5f)
+            if (i / (float)speed <= -0.5f || (float)speed == 0)
             {
                 timer.Dispose();
                 BFinilizeRotate();

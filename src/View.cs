@@ -17,7 +17,7 @@ namespace rubik
             : this(Device,
                 new Vector3(0, 0, LookFrom0 ? 0 : PositiveZ ? -1 : 1),
                 new Vector3(0, 0, LookFrom0 ? PositiveZ ? 1 : -1 : 0),
-                new Vector3(0f, 0, 1f))
+                new Vector3(0f, 1f, 0))
         { }
         public View(Device Device,Vector3 LookFrom,Vector3 LookAt,Vector3 LookUp):base(new IntPtr(0))
         {

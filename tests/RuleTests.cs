@@ -38,6 +38,30 @@ namespace rubik.Tests
         }
 
         [Fact]
+        public void LinesOfConstantXAndOfConstantYAreNotParallel()
+        {
+            Line constantX = new Line(new Vector2(3, 0), new Vector2(3, 5));
+            Assert.Equal(new Vector2(0, 0), constantX != new Line(new Vector2(0, 4), new Vector2(5, 4)));
+            Assert.Equal(new Vector2(1, 1), constantX != new Line(new Vector2(7, 1), new Vector2(7, 9)));
+        }
+
+        [Fact]
+        public void ViewsLookAlongZAndAFollowerRestoresItsSaveAfterAnotherHook()
+        {
+            Matrix look = new View(null).Matrix;
+            Assert.False(float.IsNaN(look.M11 + look.M12 + look.M13 + look.M21 + look.M22 + look.M23 + look.M31 + look.M32 + look.M33));
+
+            View leader = new View(null), other = new View(null), follower = new View(null);
+            follower.Hook(leader, false);
+            follower.Matrix = Matrix.Translation(0, 2, 0);
+            int saved = leader.SaveView();
+            follower.Hook(other, false);
+            follower.Matrix = Matrix.Identity;
+            leader.RestoreView(saved);
+            Assert.Equal(Matrix.Translation(0, 2, 0), follower.Matrix);
+        }
+
+        [Fact]
         public void MyMeshMakesOneFaceOfEachThreeIndexes()
         {
             MyMesh quad = new MyMesh();
@@ -46,6 +70,20 @@ namespace rubik.Tests
             quad += new Vector4(0, 1, 2, 3);
             quad.Create(null, VertexFormats.Position | VertexFormats.Diffuse);
             Assert.Equal(2, Window.Field<Mesh>(quad, "mesh").NumberFaces);
+        }
+
+        [Fact]
+        public void EachLayerTurnsAgainOnceItsAnimatedTurnHasEnded()
+        {
+            RubikCube cube = new RubikCube();
+            foreach (RubikPart part in new RubikPart[] { cube.GetRow(0), cube.GetColumn(1), cube.GetSlice(2) })
+            {
+                part.Rotate(50, true);
+                Window.WaitFor(() => !RubikPart.IsAnimationRunning);
+                part.Rotate(-50, true);
+                Window.WaitFor(() => !RubikPart.IsAnimationRunning);
+            }
+            Assert.Equal("r0r3c1c4s2s5", cube.OrientationsHistory[0]);
         }
 
         [Fact]
