@@ -289,7 +289,7 @@ namespace rubik
             {
                 for (int y = 0; y < tex.GetLevelDescription(0).Height; y++)
                 {
-                    System.Drawing.Color color1 = System.Drawing.Color.FromArgb((int)Alpha, System.Drawing.Color.FromArgb(texdata[x, y]));
+                    System.Drawing.Color color1 = System.Drawing.Color.FromArgb(Alpha, System.Drawing.Color.FromArgb(texdata[x, y]));
                     texdata[x, y] = color1.ToArgb();
 
                 }

@@ -143,12 +143,12 @@ namespace rubik
 		{
 
 			
-			SetupLights((Microsoft.DirectX.Direct3D.Device)Device);
-			SetupViewProjection((Microsoft.DirectX.Direct3D.Device)Device);
+			SetupLights(Device);
+			SetupViewProjection(Device);
 			UpdateHighlight();
 			Device.Clear(ClearFlags.ZBuffer|ClearFlags.Target, System.Drawing.Color.Blue, 1.0f, 0);
 
-			DrawCube((Microsoft.DirectX.Direct3D.Device)Device);
+			DrawCube(Device);
 			
 		}
 		/// <summary>
@@ -156,9 +156,9 @@ namespace rubik
 		/// </summary>
 		private void MainCamera_OnCreate(object sender, DeviceEventArgs e)
 		{
-			Device = (DeviceHolder)e.device;
+			Device = e.device;
 			
-			view = new View((Microsoft.DirectX.Direct3D.Device)Device, new Vector3(0f, 0f, -100f), new Vector3(0f, 0f, 1f), new Vector3(0f, 1f, 0f));
+			view = new View(Device, new Vector3(0f, 0f, -100f), new Vector3(0f, 0f, 1f), new Vector3(0f, 1f, 0f));
 			
 			rc=new RubikCube();
 
@@ -167,18 +167,18 @@ namespace rubik
 			rotation=Matrix.RotationZ(((float)Math.PI/4))*Matrix.RotationX(-0.95532346f)*Matrix.RotationZ(-(float)Math.PI/3.0f); 
 
 			Cube = new FileMesh();
-			Cube.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/Cube.x");
+			Cube.LoadFromFile(Device, "Models/Cube.x");
             fmArrow=new FileMesh();
-            fmArrow.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/Arrow.x");
+            fmArrow.LoadFromFile(Device, "Models/Arrow.x");
             fmArrowJunc=new FileMesh();
-            fmArrowJunc.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/ArrowJunc.x");
+            fmArrowJunc.LoadFromFile(Device, "Models/ArrowJunc.x");
             fmOrbit=new FileMesh();
-            fmOrbit.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/Orbit.x");
+            fmOrbit.LoadFromFile(Device, "Models/Orbit.x");
             
-			SelectiveCube=SelectiveMesh.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/SelectiveCube.x");
-			SelectiveCubeSide=SelectiveMesh.LoadFromFile((Microsoft.DirectX.Direct3D.Device)Device, "Models/SelectiveCubeSide.x");
+			SelectiveCube=SelectiveMesh.LoadFromFile(Device, "Models/SelectiveCube.x");
+			SelectiveCubeSide=SelectiveMesh.LoadFromFile(Device, "Models/SelectiveCubeSide.x");
 
-			SSpecular = Microsoft.DirectX.Direct3D.Effect.FromString((Microsoft.DirectX.Direct3D.Device)Device,
+			SSpecular = Microsoft.DirectX.Direct3D.Effect.FromString(Device,
 				(string)Resources.ResourceReader.GetResource("SSpecular.fx"), null, null, 0, null);
 
 			SetupArrowMatrixes();

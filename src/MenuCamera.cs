@@ -157,7 +157,7 @@ namespace rubik
         {
             if (StartRollingTime != 0 && Moving && !Down)
             {
-                ToolBarAngle = 35.5f - (float)(Environment.TickCount - StartRollingTime ) / 25;
+                ToolBarAngle = 35.5f - (Environment.TickCount - StartRollingTime ) / 25;
                 if (ToolBarAngle <= 0)
                 {
                     ToolBarAngle = 0;
@@ -169,7 +169,7 @@ namespace rubik
             if (StartRollingUpTime != 0 && Moving && !Down)
             {
 
-                ToolBarAngle = (float)(Environment.TickCount - StartRollingUpTime) / 25;
+                ToolBarAngle = (Environment.TickCount - StartRollingUpTime) / 25;
                 if (ToolBarAngle >= 35.5f)
                 {
                     ToolBarAngle = 35.5f;
@@ -184,7 +184,7 @@ namespace rubik
         }
         float TransformY(float y)
         {
-            return ((float)Height / 2 - y) / (float)Height * 2;
+            return ((float)Height / 2 - y) / Height * 2;
         }
     }
 }
