@@ -50,13 +50,9 @@ namespace rubik
                 // colour fractions from 0 to 0.96.
                 for (float y = mat.M21; y < mat.M22; y += mat.M23)
                 {
-                    float x1, x2,y1;
-                    x1 = mat.M11;
-                    x2 = mat.M12;
-                    y1 = y;
                     int Color = Helper.ColorRangle((int)mat.M14,(int)mat.M24, (y - mat.M21) / mat.M41);
-                    l.Add(new CustomVertex.PositionColored(x1, y1, 1.0f, Color));
-                    l.Add(new CustomVertex.PositionColored(x2, y1, 1.0f, Color));
+                    l.Add(new CustomVertex.PositionColored(mat.M11, y, 1.0f, Color));
+                    l.Add(new CustomVertex.PositionColored(mat.M12, y, 1.0f, Color));
                 }
                 lines = new CustomVertex.PositionColored[l.Count];
                 l.CopyTo(lines);

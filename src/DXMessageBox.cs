@@ -34,7 +34,7 @@ namespace rubik
             // The width adds BaseSize.X plus 10 for the left text offset, and the height adds
             // BaseSize.Y.
             TextSize = new Rectangle(0, 0, TextSize.Width + (int)DXWindow.BaseSize.X + 10, TextSize.Height + (int)DXWindow.BaseSize.Y);
-            DXMessageBox MessageBox = new DXMessageBox(device, DXWindow.CreateWindowMatrix(new Vector2(X, Y), new Vector2(TextSize.Width, TextSize.Height)), Title,Message);
+            new DXMessageBox(device, DXWindow.CreateWindowMatrix(new Vector2(X, Y), new Vector2(TextSize.Width, TextSize.Height)), Title,Message);
         }
         void DXMessageBox_OnPainted(object sender, DeviceEventArgs e)
         {

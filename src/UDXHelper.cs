@@ -52,8 +52,7 @@ namespace rubik
                 vectors[i] = ProjectVector3(Vectors[i], ProjectionSpace, Projection);
             }
             //X
-            Vector3[] X = vectors;
-            Array.Sort(X, delegate(Vector3 a, Vector3 b)
+            Array.Sort(vectors, delegate(Vector3 a, Vector3 b)
             {
                 if (a.X < b.X)
                 {
@@ -69,8 +68,7 @@ namespace rubik
             float minx = vectors[0].X;
             float maxx = vectors[vectors.Length - 1].X;
             //Y
-            Vector3[] Y = vectors;
-            Array.Sort(Y, delegate(Vector3 a, Vector3 b)
+            Array.Sort(vectors, delegate(Vector3 a, Vector3 b)
             {
                 if (a.Y < b.Y)
                 {
@@ -86,8 +84,7 @@ namespace rubik
             float miny = vectors[0].Y;
             float maxy = vectors[vectors.Length - 1].Y;
             //Z
-            Vector3[] Z = vectors;
-            Array.Sort(Z, delegate(Vector3 a, Vector3 b)
+            Array.Sort(vectors, delegate(Vector3 a, Vector3 b)
             {
                 if (a.Z < b.Z)
                 {
