@@ -126,8 +126,8 @@ namespace rubik
             Line.DrawSubset();
             font.DrawText(null, Title, TitlePosition, DrawTextFormat.None, Color.Black);
             e.device.Transform.World = Matrix.Translation(1 - 20f / Width * 2f, 1 - 35f / 2 / Height * 2, 0);
-            if (ar != null)
-                ar(this, e);
+            if (painted != null)
+                painted(this, e);
         }
 
         void DXWindow_OnCreate(object sender, DeviceEventArgs e)
@@ -227,7 +227,7 @@ namespace rubik
 
         #endregion
 
-        private event EventHandler<DeviceEventArgs> ar;
+        private event EventHandler<DeviceEventArgs> painted;
         public event EventHandler<DeviceEventArgs> OnPainted
         {
 
@@ -235,14 +235,14 @@ namespace rubik
             {
                 lock (this)
                 {
-                    ar += value;
+                    painted += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    ar -= value;
+                    painted -= value;
                 }
             }
         }

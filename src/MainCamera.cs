@@ -367,7 +367,7 @@ namespace rubik
 			
 			int r=-1,c=-1,s=-1;
 			bool fmr=false,fml=false,fmn=false,fmc=false,fmt=false,fmb=false;
-			Matrix[] mum=new Matrix[0];
+			Matrix[] orbits=new Matrix[0];
 			
             ArrowsMatrixesSelect=-1;
 			
@@ -375,7 +375,7 @@ namespace rubik
 			{
 				case 0:
 					s=0;
-                    mum=new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.Translation(0, 0, -11),
+                    orbits=new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.Translation(0, 0, -11),
                         Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.Translation(0, 0, -11), 
                         Matrix.RotationZ(-Environment.TickCount / 500f)*Matrix.RotationX(-HalfRadian), 
                         Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian), 
@@ -395,7 +395,7 @@ namespace rubik
 					break;
 				case 2:
 					s=2;
-                    mum = new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.Translation(0, 0, 11),
+                    orbits = new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.Translation(0, 0, 11),
                         Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.Translation(0, 0, 11), 
                         Matrix.RotationZ(-Environment.TickCount / 500f)*Matrix.RotationX(-HalfRadian), 
                         Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian), 
@@ -418,7 +418,7 @@ namespace rubik
 			{
 				case 0:
 					r=2;
-                    mum = new Matrix[] { Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, -11, 0), 
+                    orbits = new Matrix[] { Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, -11, 0), 
                         Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, -11, 0), 
                         Matrix.RotationZ(Environment.TickCount / 500f), 
                         Matrix.RotationZ(-Environment.TickCount / 500f), Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian),
@@ -433,7 +433,7 @@ namespace rubik
 					break;
 				case 2:
 					r=0;
-                    mum = new Matrix[] { Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, 11, 0), 
+                    orbits = new Matrix[] { Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, 11, 0), 
                         Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian) * Matrix.Translation(0, 11, 0), 
                         Matrix.RotationZ(Environment.TickCount / 500f), 
                         Matrix.RotationZ(-Environment.TickCount / 500f), Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian),
@@ -451,7 +451,7 @@ namespace rubik
 			{
 				case 0:
 					c=0;
-					mum=new Matrix[]{Matrix.RotationZ(-Environment.TickCount/500f)*Matrix.RotationY(-HalfRadian)*Matrix.Translation(-11,0,0), 
+					orbits=new Matrix[]{Matrix.RotationZ(-Environment.TickCount/500f)*Matrix.RotationY(-HalfRadian)*Matrix.Translation(-11,0,0), 
                     Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian) * Matrix.Translation(-11, 0, 0), 
                     Matrix.RotationZ(-Environment.TickCount / 500f)*Matrix.RotationX(-HalfRadian), 
                     Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian), Matrix.RotationZ(-Environment.TickCount / 500f),
@@ -470,7 +470,7 @@ namespace rubik
 					break;
 				case 2:
 					c=2;
-                    mum = new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian) * Matrix.Translation(11, 0, 0), 
+                    orbits = new Matrix[] { Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian) * Matrix.Translation(11, 0, 0), 
                     Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationY(-HalfRadian) * Matrix.Translation(11, 0, 0), 
                     Matrix.RotationZ(-Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian), 
                     Matrix.RotationZ(Environment.TickCount / 500f) * Matrix.RotationX(-HalfRadian), Matrix.RotationZ(-Environment.TickCount / 500f),
@@ -703,7 +703,7 @@ namespace rubik
 
 			if(HA>=0 && HA<14)
 			{
-				device.Transform.World=mum[HA]*mat;
+				device.Transform.World=orbits[HA]*mat;
                 fmOrbit.Draw(device);
 			}
 			else if(HA==14)

@@ -295,21 +295,21 @@ namespace rubik
         }
         public Texture AddAlphaChannel(Texture Texture, int Alpha, Microsoft.DirectX.Direct3D.Device device)
         {
-            Texture T = Texture;
-            int[,] I = new int[1, 1];
+            Texture tex = Texture;
+            int[,] texdata = new int[1, 1];
             // Mip level 0 is locked for writing; the texture is changed in place and the same
             // object is returned.
-            I = (int[,])T.LockRectangle(I[0, 0].GetType(), 0, LockFlags.None, T.GetLevelDescription(0).Width, T.GetLevelDescription(0).Height);
-            for (int x = 0; x < T.GetLevelDescription(0).Width; x++)
-                for (int y = 0; y < T.GetLevelDescription(0).Height; y++)
+            texdata = (int[,])tex.LockRectangle(texdata[0, 0].GetType(), 0, LockFlags.None, tex.GetLevelDescription(0).Width, tex.GetLevelDescription(0).Height);
+            for (int x = 0; x < tex.GetLevelDescription(0).Width; x++)
+                for (int y = 0; y < tex.GetLevelDescription(0).Height; y++)
                 {
                     // Each texel keeps its red, green and blue and only its alpha is replaced:
                     // alpha 127 turns 0xFF102030 into 0x7F102030.
-                    Color NewColor = Color.FromArgb(Alpha, Color.FromArgb(I[x, y]));
-                    I[x, y] = NewColor.ToArgb();
+                    Color NewColor = Color.FromArgb(Alpha, Color.FromArgb(texdata[x, y]));
+                    texdata[x, y] = NewColor.ToArgb();
                 }
-            T.UnlockRectangle(0);
-            return T;
+            tex.UnlockRectangle(0);
+            return tex;
         }
         public void Simplify(Microsoft.DirectX.Direct3D.Device device, int amount)
         {

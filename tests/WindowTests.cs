@@ -156,7 +156,7 @@ namespace rubik.Tests
             RollDown();
             w.Click(400, 45);
             About about = Assert.IsType<About>(DeviceManager.GetCamera(3));
-            Delegate painted = (Delegate)typeof(DXWindow).GetField("ar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(about);
+            Delegate painted = (Delegate)typeof(DXWindow).GetField("painted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(about);
             Assert.Equal("about_OnPainted", painted.GetInvocationList().Single().Method.Name);
             Assert.Equal("About", about.Title);
             w.Do(DeviceManager.ForcePaint);
