@@ -5,19 +5,19 @@ namespace rubik
 {
     class Line
     {
-        bool Vertical, Horizontal;
+        bool Horizontal, Vertical;
         Vector2 P0;
         float SteepX, SteepY;
         public Line(Vector2 p0, Vector2 p1)
         {
-            Horizontal = p0.X == p1.X;
-            Vertical = p0.Y == p1.Y;
+            Vertical = p0.X == p1.X;
+            Horizontal = p0.Y == p1.Y;
             P0 = p0;
-            if (!Horizontal)
+            if (!Vertical)
             {
                 SteepX = (p1.Y - p0.Y) / (p1.X - p0.X);
             }
-            if (!Vertical)
+            if (!Horizontal)
             {
                 SteepY = (p1.X - p0.X) / (p1.Y - p0.Y);
             }
@@ -25,25 +25,25 @@ namespace rubik
 
         public float GetX(float Y)
         {
-            if (Vertical)
+            if (Horizontal)
             {
-                throw new InvalidOperationException("The Line is Vertical");
+                throw new InvalidOperationException("The Line is Horizontal");
             }
             return SteepY * (Y - P0.Y) + P0.X;
         }
 
         public float GetY(float X)
         {
-            if (Horizontal)
+            if (Vertical)
             {
-                throw new InvalidOperationException("The Line is Horizontal");
+                throw new InvalidOperationException("The Line is Vertical");
             }
             return SteepX * (X - P0.X) + P0.Y;
         }
 
         public static bool operator >(Vector2 point, Line line)
         {
-            if (line.Horizontal)
+            if (line.Vertical)
             {
                 if (line.SteepY < 0)
                 {
@@ -61,7 +61,7 @@ namespace rubik
         }
         public static bool operator <(Vector2 point, Line line)
         {
-            if (line.Horizontal)
+            if (line.Vertical)
             {
                 if (line.SteepY < 0)
                 {
@@ -94,13 +94,13 @@ namespace rubik
                     return inter;
                 }
             }
-            if (line1.Horizontal && line2.Vertical)
+            if (line1.Vertical && line2.Horizontal)
             {
                 inter.X = line1.P0.X;
                 inter.Y = line2.P0.Y;
                 return inter;
             }
-            if (line1.Vertical && line2.Horizontal)
+            if (line1.Horizontal && line2.Vertical)
             {
                 inter.X = line2.P0.X;
                 inter.Y = line1.P0.Y;
@@ -112,7 +112,7 @@ namespace rubik
                 inter.Y = 999;
                 return inter;
             }
-            if (line1.Horizontal || line2.Horizontal)
+            if (line1.Vertical || line2.Vertical)
             {
                 inter.Y = (line2.P0.X - line1.P0.X + line1.SteepY * line1.P0.Y - line2.SteepY * line2.P0.Y) / (line1.SteepY - line2.SteepY);
                 inter.X = line1.GetX(inter.Y);
@@ -127,9 +127,9 @@ namespace rubik
         public static Vector2 operator !=(Line line1, Line line2)
         {
             Vector2 test = new Vector2();
-            if (line1.Horizontal || line2.Horizontal)
+            if (line1.Vertical || line2.Vertical)
             {
-                test.X = test.Y = line1.SteepY != line2.SteepY || line1.Vertical != line2.Vertical ? 0 : 1;
+                test.X = test.Y = line1.SteepY != line2.SteepY || line1.Horizontal != line2.Horizontal ? 0 : 1;
                 return test;
             }
             test.X = test.Y = line1.SteepX != line2.SteepX ? 0 : 1;
