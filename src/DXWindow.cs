@@ -121,7 +121,7 @@ namespace rubik
         {                        
             e.device.RenderState.Lighting = false;
             e.device.Clear(ClearFlags.Target | ClearFlags.ZBuffer, 255, 1.0f, 0);
-            e.device.Transform.Projection = e.device.Transform.View = e.device.Transform.World = Matrix.Scaling(1, 1, 1);
+            e.device.Transform.Projection = e.device.Transform.View = e.device.Transform.World = Matrix.Identity;
             e.device.Transform.Projection = Matrix.Scaling(1, Height - 5, 1) * Matrix.Translation(0, 100, 0);
             Line.DrawSubset();
             font.DrawText(null, Title, TitlePosition, DrawTextFormat.None, Color.Black);

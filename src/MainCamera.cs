@@ -38,7 +38,7 @@ namespace rubik
         private float RotationDirection;
         private int HA=-1;
         private bool MouseInside=false;
-        private Matrix rotation=Matrix.Scaling(1,1,1);
+        private Matrix rotation=Matrix.Identity;
         private CustomVertex.PositionColored[] SelectedBoxLines;
         private int[] SelectionBoxIndexes;
         private int ArrowsMatrixesSelect=-1;

@@ -29,9 +29,8 @@ namespace rubik
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        // Scaling(1, 1, 1) is the identity matrix, so every piece starts
-                        // unrotated.
-                        Orientations[i, j, k] = new Orientation(Microsoft.DirectX.Matrix.Scaling(1, 1, 1));
+                        // Every piece starts unrotated.
+                        Orientations[i, j, k] = new Orientation(Microsoft.DirectX.Matrix.Identity);
                     }
                 }
             }
@@ -53,7 +52,7 @@ namespace rubik
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        Orientations[i, j, k] = new Orientation(Microsoft.DirectX.Matrix.Scaling(1, 1, 1));
+                        Orientations[i, j, k] = new Orientation(Microsoft.DirectX.Matrix.Identity);
                     }
                 }
             }

@@ -199,7 +199,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++) 
                 {
                     Orientations[b, PartNum, m].mat *= Microsoft.DirectX.Matrix.RotationY((float)Math.PI / 2);
-                    Orientations[b, PartNum, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[b, PartNum, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             // Cleared before the event is raised so a handler can start the next animated turn;
             // the history is appended only after the handlers return, so they see it without this
@@ -225,7 +225,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++)
                 {
                     Orientations[b, PartNum, m].mat *= Microsoft.DirectX.Matrix.RotationY((float)-Math.PI / 2);
-                    Orientations[b, PartNum, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[b, PartNum, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             StopAnimation();
             MakeOnRotateDone(this, new EventArgs());
@@ -303,7 +303,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++)
                 {
                     Orientations[PartNum, b, m].mat *= Microsoft.DirectX.Matrix.RotationX((float)Math.PI / 2);
-                    Orientations[PartNum, b, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[PartNum, b, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             StopAnimation();
             MakeOnRotateDone(this, new EventArgs());
@@ -325,7 +325,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++)
                 {
                     Orientations[PartNum, b, m].mat *= Microsoft.DirectX.Matrix.RotationX((float)-Math.PI / 2);
-                    Orientations[PartNum, b, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[PartNum, b, m].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             StopAnimation();
             MakeOnRotateDone(this, new EventArgs());
@@ -401,7 +401,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++)
                 {
                     Orientations[b, m, PartNum].mat *= Microsoft.DirectX.Matrix.RotationZ((float)-Math.PI / 2);
-                    Orientations[b, m, PartNum].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[b, m, PartNum].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             StopAnimation();
             MakeOnRotateDone(this, new EventArgs());
@@ -422,7 +422,7 @@ namespace rubik
             for (int b = 0; b < 3; b++) for (int m = 0; m < 3; m++)
                 {
                     Orientations[b, m, PartNum].mat *= Microsoft.DirectX.Matrix.RotationZ((float)Math.PI / 2);
-                    Orientations[b, m, PartNum].AfterRotateMatrix = Microsoft.DirectX.Matrix.Scaling(1, 1, 1);
+                    Orientations[b, m, PartNum].AfterRotateMatrix = Microsoft.DirectX.Matrix.Identity;
                 }
             StopAnimation();
             MakeOnRotateDone(this, new EventArgs());

@@ -122,7 +122,7 @@ namespace rubik
             this.UpdateMovement();
             e.device.RenderState.Lighting = false;
             e.device.Clear(ClearFlags.Target | ClearFlags.ZBuffer, Color.Blue, 1.0f, 0);
-            e.device.Transform.Projection = e.device.Transform.View = e.device.Transform.World = Matrix.Scaling(1.0f, 1.0f, 1.0f);
+            e.device.Transform.Projection = e.device.Transform.View = e.device.Transform.World = Matrix.Identity;
             e.device.Transform.Projection = Matrix.Scaling(1.0f, 0.5f, 1.0f) * Matrix.Translation(0.0f, 0.5f, 0.0f);
             this.TitleBarCenter.Draw(e.device);
             e.device.Transform.Projection = Matrix.Translation(1.0f, 0.0f, 0.0f) * Matrix.RotationZ((DeviceManager.GetCamera(2) as MenuCamera).ToolBarAngle * (float)Math.PI / 180) * Matrix.Scaling(1.0f / 9, 1.0f, 1.0f) * Matrix.Translation(-1.0f - 2 / 9.0f, 0, 0.9f);
