@@ -170,7 +170,6 @@ namespace Microsoft.DirectX.Direct3D
                 for (int y = 0; y < image.Height; y++)
                     texels[x, y] = image.GetPixel(x, y).ToArgb();
         }
-        public int LevelCount { get { return 1; } }
         public SurfaceDescription GetLevelDescription(int level)
         {
             return new SurfaceDescription { Width = texels.GetLength(0), Height = texels.GetLength(1) };
